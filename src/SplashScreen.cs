@@ -2,7 +2,6 @@ using System;
 using BugGame.ScreenManagerGroup;
 using BugGame.GraphicsProcessing;
 using Microsoft.Xna.Framework;
-using BugGame.Sound;
 using Microsoft.Xna.Framework.Graphics;
 using BugGame.Screens;
 using BugGame.Common;

@@ -298,9 +298,13 @@ namespace BugGame.Collision
             entity.Path.WaypointScales = scales;
         }
 
+        /// <summary>
+        /// In use until soft-reset: an event that only stopped acting (a sleeping waiter, a
+        /// knocked-off enemy) is still visible in the level, and the pool must not hand it out.
+        /// </summary>
         public override bool isActive()
         {
-            return active;
+            return active || visible;
         }
 
         /// <summary>

@@ -151,7 +151,7 @@ namespace BugGame.ScreenManagerGroup
 
         private static void LoadLevels(ContentManager content)
         {
-            System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(content.RootDirectory + "\\Levels");
+            System.IO.DirectoryInfo di = new System.IO.DirectoryInfo(content.RootDirectory + "/Levels");
 
             // With no Levels folder the map dictionary stays empty.
             if (!di.Exists)
@@ -170,7 +170,7 @@ namespace BugGame.ScreenManagerGroup
 
         private static XDocument ReadXML(ContentManager content, string fileName)
         {
-            XDocument doc = XDocument.Load(content.RootDirectory + "\\Levels\\" + fileName);
+            XDocument doc = XDocument.Load(content.RootDirectory + "/Levels/" + fileName);
             return doc;
         }
 
@@ -269,7 +269,7 @@ namespace BugGame.ScreenManagerGroup
         /// <summary>
         /// Adds a new screen to the screen manager.
         /// </summary>
-        public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer)
+        public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer = null)
         {
             screen.ControllingPlayer = controllingPlayer;
             screen.ScreenManager = this;

@@ -93,6 +93,7 @@ namespace BugGame.Screens
             // Other code reads the sprite sheet size from Global, so it must be set before any
             // sprite or the level is built.
             Global.ImageSize = new Vector2(tilesheet.Width, tilesheet.Height);
+            backgroundManager = new BackgroundManager(tilesheet, "Foreground1", "Background1", "Background2", "Background3", "Background4", "SubBackground1", "SubBackground2");
             // Source offset (320,180) and a scale of 100 are where the end-of-stage heart starts;
             // Update shrinks it from there.
             heart = new AnimatedSprite(Vector2.Zero, Color.White, ScreenManager.SpriteSheet, 0f, new Vector2(320,180), new Vector2(100, 100), SpriteEffects.None, 0f, Animation.getAnimation("EndOfStageHeart"));
@@ -108,7 +109,7 @@ namespace BugGame.Screens
 
             // Built from textboxRectangle, which is still the default empty rectangle here, so X
             // is 0 and Y is 10% of the scaled height.
-            dialogueBoxPosition = new Vector2((float)Math.Round(textboxRectangle.Width),
+            dialogueBoxPosition = new Vector2((float)Math.Round((double)textboxRectangle.Width),
                                             (float)Math.Round(0 + (resolutionHeight * 0.1f)));
 
             // Resetting elapsed time after loading stops the game loop from running catch-up
@@ -337,6 +338,7 @@ namespace BugGame.Screens
                     collisionHandler.resolveCollisionWithLevel(level.Players, level);
                     collisionHandler.resolveCollisionWithLevel(level.Events, level);
                     camera.Update(player);
+                    backgroundManager.Update(gameTime, camera.offSet);
                 }
                 level.Player.Visible = true;
                 Int32.TryParse(level.RemainingTime, out curMilliseconds);
@@ -465,6 +467,7 @@ namespace BugGame.Screens
             // depth is drawn later.
             spriteBatch.Begin(SpriteSortMode.FrontToBack, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, RasterizerState.CullNone, null, Transform);
             heart.Draw(spriteBatch);
+            backgroundManager.Draw(spriteBatch);
             level.Draw(spriteBatch);
             spriteBatch.DrawString(gameFont, PLAYER_NAME, new Vector2(50 + camera.offSet.X, 25 + camera.offSet.Y), Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, Global.UILayer);
             spriteBatch.DrawString(gameFont, TIME, new Vector2(150 + camera.offSet.X, 25 + camera.offSet.Y), Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, Global.UILayer);

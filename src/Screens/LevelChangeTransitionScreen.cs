@@ -7,6 +7,7 @@ using BugGame.GraphicsProcessing;
 using BugGame.Common;
 using BugGame.LevelProcessing;
 using BugGame.Gameplay.Effects;
+using BugGame.ScreenManagerGroup;
 
 namespace BugGame.Screens
 {

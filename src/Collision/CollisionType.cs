@@ -1,0 +1,10 @@
+namespace BugGame.Collision
+{
+    public enum CollisionType
+    {
+        None,
+        Passable,
+        Impassable,
+        Platform
+    }
+}

@@ -1,0 +1,9 @@
+namespace BugGame.Gameplay
+{
+    public enum Facing
+    {
+        right,
+        left,
+        down
+    }
+}
