@@ -131,6 +131,7 @@ namespace BugGame.Collision
             {
                 float absDepthX = Math.Abs(depth.X);
                 float absDepthY = Math.Abs(depth.Y);
+                Vector2 positionBefore = a.Position;
 
                 // Resolve the collision along the shallow axis.
                 if (absDepthY < absDepthX)
@@ -147,7 +148,12 @@ namespace BugGame.Collision
                     a.Position = new Vector2(a.Position.X + depth.X, a.Position.Y);
                 }
                 handleHitCallbacks(a, b, absDepthX, absDepthY);
-                HandleCollision(a, b);
+                // Checked again only after a moved; an overlap that nothing moves would repeat
+                // forever.
+                if (a.Position != positionBefore)
+                {
+                    HandleCollision(a, b);
+                }
             }
         }
 
@@ -256,6 +262,7 @@ namespace BugGame.Collision
             {
                 float absDepthX = Math.Abs(depth.X);
                 float absDepthY = Math.Abs(depth.Y);
+                Vector2 positionBefore = a.Position;
 
                 // Resolve the collision along the shallow axis.
                 if (absDepthY < absDepthX)
@@ -272,7 +279,12 @@ namespace BugGame.Collision
                     a.Position = new Vector2(a.Position.X + depth.X, a.Position.Y);
                 }
                 handleHitCallbacks(a, b, absDepthX, absDepthY);
-                HandleCollision(a, b);
+                // Checked again only after a moved; an overlap that nothing moves would repeat
+                // forever.
+                if (a.Position != positionBefore)
+                {
+                    HandleCollision(a, b);
+                }
             }
         }
 
