@@ -5,7 +5,8 @@ using Microsoft.Xna.Framework;
 namespace BugGame.Screens
 {
     /// <summary>
-    /// Popup over the gameplay screen: resume, or quit to the main menu.
+    /// Menu over the gameplay screen: resume, or quit to the main menu. It is no popup, so the
+    /// gameplay screen beneath is told it is covered and dims itself while staying drawn.
     /// </summary>
     class PauseMenuScreen : MenuScreen
     {
@@ -13,9 +14,6 @@ namespace BugGame.Screens
         public PauseMenuScreen()
             : base("Paused")
         {
-            // A popup leaves the gameplay screen beneath it drawn.
-            IsPopup = true;
-
             MenuEntry resumeGameMenuEntry = new MenuEntry("Resume Game", new Vector2(320, 175));
             MenuEntry quitGameMenuEntry = new MenuEntry("Quit Game", new Vector2(320, 195));
 
