@@ -465,7 +465,7 @@ namespace BugGame.Collision
                 Entity tile = level.getTile(tileInFrontOfYou, y);
                 if (tile != null && tile.Active)
                 {
-                    if (tile.CollisionType != CollisionType.None)
+                    if (tile.CollisionType == CollisionType.Impassable)
                     {
                         if (totalTileBounds == Rectangle.Empty)
                         {

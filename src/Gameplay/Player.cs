@@ -462,7 +462,7 @@ namespace BugGame.Gameplay
             {
                 // A dashed brick turns passable and blank, spawns debris and gives 50 points. The
                 // early return skips the base collision so the dash keeps its speed.
-                if (dashing)
+                if (dashing && entity.CollisionType == BugGame.Collision.CollisionType.Impassable)
                 {
                     entity.CollisionType = BugGame.Collision.CollisionType.Passable;
                     entity.SwitchAnimation(OBJECT_ID.BLANK);
@@ -477,8 +477,13 @@ namespace BugGame.Gameplay
                 ProcessDamage(entity);
             }
 
-            // Physics entities always block. Static ones block only while the player moves into
-            // them, which stops sticking after turning away.
+            // Passable things (effects, hollow and broken bricks) never block. Solid physics
+            // entities always block. Static ones block only while the player moves into them,
+            // which stops sticking after turning away.
+            if (entity.CollisionType != BugGame.Collision.CollisionType.Impassable)
+            {
+                return;
+            }
             if (entity is BugGame.Physics.PhysicsEntity)
             {
                 base.hitLeft(entity);
@@ -863,7 +868,7 @@ namespace BugGame.Gameplay
             }
             else if (entity.Type == EVENT_ID.BREAKABLE_BRICK)
             {
-                if (dashing)
+                if (dashing && entity.CollisionType == BugGame.Collision.CollisionType.Impassable)
                 {
                     entity.CollisionType = BugGame.Collision.CollisionType.Passable;
                     entity.SwitchAnimation(OBJECT_ID.BLANK);
@@ -878,6 +883,11 @@ namespace BugGame.Gameplay
                 ProcessDamage(entity);
             }
 
+            // Passable things (effects, hollow and broken bricks) never block.
+            if (entity.CollisionType != BugGame.Collision.CollisionType.Impassable)
+            {
+                return;
+            }
             if (entity is BugGame.Physics.PhysicsEntity)
             {
                 base.hitRight(entity);
