@@ -704,6 +704,13 @@ namespace BugGame.Gameplay
 				return;
 			}
 
+			// A passable event is ground only when landed on from above; one that appeared
+			// overlapping the player (a trail, a pop-up) is not.
+			if (entity is Event && entity.CollisionType != BugGame.Collision.CollisionType.Impassable && previousBottom > entity.HitboxWorld().Top)
+			{
+				return;
+			}
+
 			// Landing resets the forced-jump timer and the hover timer, which allows a full hover
 			// on the next jump.
 			resetTimer(FORCED_JUMP_TIMER_NAME);

@@ -207,6 +207,68 @@ namespace BugGame.Tests
             Assert.All(hollow, t => Assert.True(t.Visible));
         }
 
+        [Fact]
+        public void SleepingWaiterStaysOutOfThePoolAndHopsOncePassed()
+        {
+            StartOnGround();
+            Event waiter = level.Events.First(e => e.Type == "2126");
+            Assert.False(waiter.Active);
+            // Asleep it is inactive, but the pool must not hand it out for a new event.
+            Event popup = level.spawnEvent(Vector2.Zero, "1106");
+            Assert.NotSame(waiter, popup);
+            Assert.Equal("2126", waiter.Type);
+
+            float floor = waiter.Position.Y;
+            player.Position = new Vector2(waiter.Position.X + 3 * Tile, StandingY);
+            StepUntil(() => waiter.Active, 10);
+            StepUntil(() => waiter.Position.Y < floor - Tile / 2, 300);
+        }
+
+        [Fact]
+        public void FallingIntoWaterSplashes()
+        {
+            StartOnGround();
+            // Water "92" fills row 12 at x 54..57, over solid ground.
+            player.Position = new Vector2(57 * Tile, 8 * Tile);
+            StepUntil(() => level.Events.Any(e => e.Type == "1286"), 120);
+        }
+
+        [Fact]
+        public void SkiddingDropsLeaves()
+        {
+            StartOnGround();
+            player.Position = new Vector2(10 * Tile, StandingY);
+            Step(40, Keys.Right, Keys.F);
+            StepUntil(() => level.Events.Any(e => e.Type == "2636"), 30, Keys.Left);
+        }
+
+        [Fact]
+        public void GrasshopperJumpsHigherAndButterflyHoversLeavingStars()
+        {
+            StartOnGround();
+            int normalApex = JumpApex(25);
+
+            player.SwitchType("Grasshopper");
+            // Play stands still while the transition star shrinks.
+            StepUntil(() => !level.Events.Any(e => e.Type == "TransitionStar"), 100);
+            StepUntil(() => player.IsOnSomething, 120);
+            int grasshopperApex = JumpApex(25);
+            Assert.True(grasshopperApex < normalApex - Tile / 2, "the grasshopper should jump higher: " + grasshopperApex + " against " + normalApex);
+
+            player.SwitchType("Butterfly");
+            // Play stands still while the transition star shrinks.
+            StepUntil(() => !level.Events.Any(e => e.Type == "TransitionStar"), 100);
+            StepUntil(() => player.IsOnSomething, 120);
+            // Jump, let go, then hold Space again in the air.
+            Step(12, Keys.Space);
+            Step(2);
+            Step(5, Keys.Space);
+            float hoverHeight = player.Position.Y;
+            Step(20, Keys.Space);
+            Assert.Equal(hoverHeight, player.Position.Y);
+            Assert.Contains(level.Events, e => e.Type == "2806");
+        }
+
         void Start()
         {
             screen = new GameplayScreen();
