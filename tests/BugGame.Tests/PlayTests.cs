@@ -147,6 +147,43 @@ namespace BugGame.Tests
         }
 
         [Fact]
+        public void StompedRolyPolyRollsUpAndAKickSendsItRolling()
+        {
+            StartOnGround();
+            Event rolyPoly = level.Events.First(e => e.Type == "341");
+            // The ladybug nearby would walk into the player meanwhile.
+            level.removeEvent(level.Events.First(e => e.Type == "426"));
+            player.Position = new Vector2(rolyPoly.Position.X + 8, rolyPoly.Position.Y - 60);
+            StepUntil(() => rolyPoly.Type != "341", 60);
+            Assert.Equal("345", rolyPoly.Type);
+
+            // Once the stomp's bounce is over, walk into it from beside it.
+            Step(60);
+            player.Position = new Vector2(rolyPoly.HitboxWorld().Left - 30, StandingY);
+            Step(10);
+            StepUntil(() => rolyPoly.Type == "344", 60, Keys.Right);
+            float kickedAt = rolyPoly.Position.X;
+            Step(20);
+            Assert.True(rolyPoly.Position.X > kickedAt + Tile, "the kicked roly poly should roll away to the right");
+        }
+
+        [Fact]
+        public void FlyCrossesTheAirAndWaterWalkerHopsWhenThePlayerComesNear()
+        {
+            StartOnGround();
+            Event fly = level.Events.First(e => e.Type == "2551");
+            Event walker = level.Events.First(e => e.Type == "1956");
+            float flyStart = fly.Position.X;
+            float flyHeight = fly.Position.Y;
+            float walkerHome = walker.Position.Y;
+
+            player.Position = new Vector2(walker.Position.X - 40, StandingY);
+            StepUntil(() => walker.Position.Y < walkerHome - Tile / 2, 60);
+            Assert.NotEqual(flyStart, fly.Position.X);
+            Assert.Equal(flyHeight, fly.Position.Y);
+        }
+
+        [Fact]
         public void BeetleWalkingIntoTheLadybugLosesTheHelmetAndIsInvincibleForAWhile()
         {
             StartOnGround();
