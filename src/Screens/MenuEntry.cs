@@ -24,12 +24,6 @@ namespace BugGame.Screens
         #endregion
 
         #region Properties
-        public string Text
-        {
-            get { return text; }
-            set { text = value; }
-        }
-
         /// <summary>
         /// Top-left of the text in the 640x360 view; MenuScreen.Draw scales it by the camera
         /// scale.
@@ -51,7 +45,7 @@ namespace BugGame.Screens
         /// </summary>
         public void OnSelectEntry(PlayerIndex playerIndex)
         {
-            ScreenManager.audioManager?.PlaySound("menu_confirm");
+            ScreenManager.audioManager.PlaySound("menu_confirm");
 
             if (Selected != null)
                 Selected(this, new PlayerIndexEventArgs(playerIndex));
