@@ -505,9 +505,9 @@ namespace BugGame.Collision
                         entity.Position = new Vector2(entity.Position.X + depth.X, entity.Position.Y);
                         bounds = entity.HitboxWorld();
 
-                        // Moving right lowers the right bound and moving left raises the left
-                        // bound, so the resolved column drops out of the per-tile loop.
-                        if (entity.Velocity.X > 0)
+                        // Moving right or standing lowers the right bound and moving left raises
+                        // the left bound, so the resolved column drops out of the per-tile loop.
+                        if (entity.Velocity.X >= 0)
                         {
                             tileInFrontOfYou -= 1;
                         }

@@ -36,6 +36,12 @@ namespace BugGame.Common {
         public Vector2 offSet = Vector2.Zero;
 
         /// <summary>
+        /// The offset before it is truncated to whole pixels, so that steps of under a pixel add
+        /// up and the camera reaches its target.
+        /// </summary>
+        private Vector2 exactOffSet = Vector2.Zero;
+
+        /// <summary>
         /// The current viewport.
         /// </summary>
         public static Rectangle viewPort { get; set; }
@@ -68,7 +74,7 @@ namespace BugGame.Common {
 
             // Copied before the new target is computed, because SmoothStep eases from the previous
             // frame's offset.
-            Vector2 originalOffSet = new Vector2(offSet.X, offSet.Y);
+            Vector2 originalOffSet = exactOffSet;
             // Target offset that puts the player half a screen (in world units) from the left
             // edge, shifted by one tile.
             float newOffX = (-1f * ((Global.ScreenWidth) * 0.5f / scale.X - player.Position.X - Global.TileSizeX));
@@ -98,10 +104,10 @@ namespace BugGame.Common {
             
             // Moves 20% of the way along a smoothstep curve toward the target each frame, so the
             // camera lags the player and catches up smoothly.
-            offSet = Vector2.SmoothStep(originalOffSet, new Vector2(newOffX, newOffY), CAMERA_INTERPOLATE_PERCENT);
+            exactOffSet = Vector2.SmoothStep(originalOffSet, new Vector2(newOffX, newOffY), CAMERA_INTERPOLATE_PERCENT);
             
             // Truncated to whole pixels so tiles land on integer positions and don't shimmer.
-            offSet = new Vector2((int)offSet.X, (int)offSet.Y);
+            offSet = new Vector2((int)exactOffSet.X, (int)exactOffSet.Y);
             // Math.Abs keeps the rectangle's position non-negative when a centred level produces a
             // negative offset.
             viewPort = new Rectangle(Math.Abs((int)offSet.X), Math.Abs((int)offSet.Y), Global.ScreenWidth, Global.ScreenHeight);
@@ -113,6 +119,7 @@ namespace BugGame.Common {
 
         public void Reset() {
             offSet = Vector2.Zero;
+            exactOffSet = Vector2.Zero;
         }
 
         /// <summary>
@@ -120,15 +127,17 @@ namespace BugGame.Common {
         /// </summary>
         /// <param name="player">The player.</param>
         public void SetForNewStage(Player player) {
-            // Places the player at once with no smoothing, using the opposite sign to Update, then
-            // clamps between the minimum and the screen-minus-level limit.
-            offSet.X = Global.ScreenWidth * 0.5f - player.Position.X - Global.TileSizeX;
-            offSet.X = MathHelper.Min(offSet.X, minimums.X);
-            offSet.X = MathHelper.Max(offSet.X, (Global.ScreenWidth - maximums.X));
+            // Places the player at once with no smoothing, at Update's target, then clamps
+            // between the minimum and the level-minus-screen limit, as Update does. Update
+            // centres a level narrower than the view from there.
+            offSet.X = player.Position.X + Global.TileSizeX - Global.ScreenWidth * 0.5f / scale.X;
+            offSet.X = MathHelper.Max(offSet.X, minimums.X);
+            offSet.X = MathHelper.Min(offSet.X, (maximums.X - Global.ScreenWidth) / scale.X);
 
-            offSet.Y = Global.ScreenHeight * 0.5f - player.Position.Y - Global.TileSizeY;
-            offSet.Y = MathHelper.Min(offSet.Y, minimums.Y);
-            offSet.Y = MathHelper.Max(offSet.Y, (Global.ScreenHeight - maximums.Y));
+            offSet.Y = player.Position.Y + Global.TileSizeY - Global.ScreenHeight * 0.5f / scale.Y;
+            offSet.Y = MathHelper.Max(offSet.Y, minimums.Y);
+            offSet.Y = MathHelper.Min(offSet.Y, (maximums.Y - Global.ScreenHeight) / scale.Y);
+            exactOffSet = offSet;
             viewPort = new Rectangle((int)Math.Abs(offSet.X), (int)Math.Abs(offSet.Y), Global.ScreenWidth, Global.ScreenHeight);
             resetViewPort = new Rectangle((int)Math.Abs(offSet.X) - Global.ScreenWidth * 2, Math.Abs((int)offSet.Y) - Global.ScreenHeight * 2,
               Global.ScreenWidth * RESET_SCREENS_HORZ_HEIGHT, Global.ScreenHeight * RESET_SCREENS_VERT_HEIGHT);

@@ -80,8 +80,9 @@ namespace BugGame.Common
             foreach (string word in wordArray)
             {
                 // A line breaks when adding the next word would exceed the box width minus the
-                // offset on both sides. A word wider than the box still gets a line of its own.
-                if (gameFont.MeasureString(line + word).Length() > dialogueBox.Width - dialogueOffset.X* 2)
+                // offset on both sides. A word wider than the box still gets a line of its own,
+                // with no empty line before it.
+                if (gameFont.MeasureString(line + word).X > dialogueBox.Width - dialogueOffset.X* 2 && line != string.Empty)
                 {
                     returnString = returnString + line + '\n';
                     line = string.Empty;

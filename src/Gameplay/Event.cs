@@ -246,8 +246,8 @@ namespace BugGame.Gameplay
                                 origin = new Vector2(Global.TileSizeX / 2, Global.TileSizeY / 2);
                                 CollisionType = CollisionType.Passable;
                                 active = false;
-                                // Layer 1 draws the knocked-off waiter behind everything.
-                                layer = 1f;
+                                // Layer 0 draws the knocked-off waiter in front while it falls.
+                                layer = 0f;
 
                                 this.resetTimer(FORCED_JUMP_TIMER_NAME);
                                 forceJump = true;

@@ -406,6 +406,8 @@ namespace BugGame.Gameplay
                     case EVENT_ID.LADYBUG:
                         if (dashing)
                         {
+                            canJump = true;
+                            wasJumping = false;
                             velocity.Y = 0;
                             resetTimer(FORCED_JUMP_TIMER_NAME);
                             resetTimer(JUMP_TIMER_NAME);
@@ -1460,7 +1462,7 @@ namespace BugGame.Gameplay
                 }
             }
             else if (System.Math.Abs(velocity.X) > Common.Global.maxVelocityX &&
-                        velocity.X < Common.Global.maxVelocityXRunning)
+                        System.Math.Abs(velocity.X) < Common.Global.maxVelocityXRunning)
             {
                 if (velocity.Y > 0)
                 {

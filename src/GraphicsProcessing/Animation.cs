@@ -52,9 +52,8 @@ namespace BugGame.GraphicsProcessing
         }
         public void Update(int milliseconds)
         {            
-            // The multiplier is cast to int before use, so 0.5 becomes 0 and the frame never
-            // advances, and 1.9 acts as 1.
-            frameList[currentFrameIndex].Update(milliseconds * (int)animationMultiplier);
+            // The multiplier scales the elapsed time before the cast, so 0.5 runs at half speed.
+            frameList[currentFrameIndex].Update((int)(milliseconds * animationMultiplier));
             if (frameList[currentFrameIndex].Done())
             {
                 frameList[currentFrameIndex].Timer.Reset();

@@ -75,10 +75,9 @@ namespace BugGame.GraphicsProcessing {
             viewPort = new Rectangle(Camera.viewPort.Left, Camera.viewPort.Top, 
                 (int)(Global.ScreenWidth / Global.CameraScale.X), (int)(Global.ScreenHeight / Global.CameraScale.Y));
 
-            // Every frame pins sprites 4-12 at X = -800, so the spacing given in the constructor
-            // does not survive the first Update.
+            // Every frame holds sprites 4-12 at the constructor's spacing, 160 apart from -640.
             for (int a = 4; a < 13; a++) {
-                sprites[a].Position = new Vector2(-800, sprites[a].Position.Y);
+                sprites[a].Position = new Vector2(-640 + (a - 4) * 160, sprites[a].Position.Y);
             }
            
             // Scrolls at one fifth of basePosition.X with tiles 200 apart; e.g. basePosition.X =
@@ -103,10 +102,10 @@ namespace BugGame.GraphicsProcessing {
             }
 
 
-            for (int a = 18; a < 23; a++) {
+            for (int a = 18; a < 24; a++) {
               
                 // Scrolls at 1/3.3 of basePosition.X, faster than the layer above, with tiles 133
-                // apart; tile 23 also lies in the next loop and is set again there.
+                // apart.
                 sprites[a].Position = new Vector2(basePosition.X / 3.3f + (a - 18) * 133, sprites[a].Position.Y);
                 if (!viewPort.Intersects(new Rectangle((int)sprites[a].Position.X, (int)sprites[a].Position.Y, sprites[a].SourceRectangle.Width, sprites[a].SourceRectangle.Height))) {
                     if (viewPort.Left > sprites[a].Position.X) {
@@ -120,11 +119,11 @@ namespace BugGame.GraphicsProcessing {
             }
 
             // Scrolls at 1/2.3 of basePosition.X, the fastest of the three; spacing counts from
-            // index 18, so tile 23 starts at 535 past the layer base.
-            for (int a = 23; a < 30; a++) {
+            // the layer's own first index, 24.
+            for (int a = 24; a < 30; a++) {
 
-                // Index offset (a - 18) times 107: for a = 29 that is 11 * 107 = 1177.
-                sprites[a].Position = new Vector2(basePosition.X / 2.3f + (a - 18) * 107, sprites[a].Position.Y);
+                // Index offset (a - 24) times 107: for a = 29 that is 5 * 107 = 535.
+                sprites[a].Position = new Vector2(basePosition.X / 2.3f + (a - 24) * 107, sprites[a].Position.Y);
                 if (!viewPort.Intersects(new Rectangle((int)sprites[a].Position.X, (int)sprites[a].Position.Y, sprites[a].SourceRectangle.Width, sprites[a].SourceRectangle.Height))) {
                     if (viewPort.Left > sprites[a].Position.X) {
                         while (viewPort.Left > sprites[a].Position.X + 16 * 3)

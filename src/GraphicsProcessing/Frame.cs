@@ -77,18 +77,14 @@ namespace BugGame.GraphicsProcessing
             bool success = int.TryParse(name, out number);
             if (success)
             {
-                // Both "0" and "1" end up as index 0 and return Empty, so the top-left tile can
-                // never be addressed by number.
-                if (number != 0)
-                {
-                    number--;
-                }
+                // "0" is no tile and returns Empty; "1" is the top-left tile at index 0.
                 if (number == 0)
                 {
                     r = Rectangle.Empty;
                 }
                 else
                 {
+                    number--;
                     int x = number % tilesPerRow;
                     int y = number / tilesPerRow;
                     r = new Rectangle(x * Global.TileSizeX, y * Global.TileSizeY, Global.TileSizeX, Global.TileSizeY);

@@ -164,7 +164,7 @@ namespace BugGame.ScreenManagerGroup
             foreach (System.IO.FileInfo file in files)
             {
                 string fileName = System.IO.Path.GetFileNameWithoutExtension(file.Name);
-                mapDictionary.Add(fileName, ReadXML(content, file.Name));
+                mapDictionary[fileName] = ReadXML(content, file.Name);
             }
         }
 

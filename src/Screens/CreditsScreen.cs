@@ -25,10 +25,10 @@ namespace BugGame.Screens
 
         public override void Draw(GameTime gameTime)
         {
-            base.Draw(gameTime);
-            // The clear runs after base.Draw, so anything drawn by the base class is painted over
-            // with white before the text.
+            // The clear runs before base.Draw, so the OK entry the base class draws stays on the
+            // white page.
             ScreenManager.GraphicsDevice.Clear(ClearOptions.Target, Color.White, 0, 0);
+            base.Draw(gameTime);
             SpriteBatch sb = ScreenManager.SpriteBatch;
             Matrix translationMatrix = Matrix.Identity * Matrix.CreateTranslation(0, 0, 0) * Matrix.CreateRotationZ(0) * Matrix.CreateTranslation(0, 0, 0) * Matrix.CreateScale(new Vector3(Global.CameraScale.X, Global.CameraScale.Y, 1f));
             // Text positions are in unscaled units; the transform multiplies them by the camera

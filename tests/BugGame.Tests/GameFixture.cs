@@ -16,8 +16,8 @@ namespace BugGame.Tests
     }
 
     /// <summary>
-    /// One started game for every test: ScreenManager's static map dictionary takes each map once
-    /// per process. Frames are driven with a fixed 16 ms step instead of the real clock.
+    /// One started game for every test. Frames are driven with a fixed 16 ms step instead of the
+    /// real clock.
     /// </summary>
     public class GameFixture : IDisposable
     {

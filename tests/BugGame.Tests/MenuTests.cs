@@ -72,6 +72,10 @@ namespace BugGame.Tests
             CreditsScreen credits = fixture.Get<CreditsScreen>();
             Assert.NotNull(credits);
             fixture.Run(40);
+            // The selected OK entry shows yellow on the white page.
+            Color[] pixels = new Color[Global.ScreenWidth * Global.ScreenHeight];
+            fixture.Game.GraphicsDevice.GetBackBufferData(pixels);
+            Assert.Contains(pixels, p => p.R > 200 && p.G > 200 && p.B < 100);
 
             credits.HandleInput(GameFixture.Keys(Keys.Enter));
             Assert.True(fixture.RunUntil(() => !fixture.Has<CreditsScreen>(), 300));

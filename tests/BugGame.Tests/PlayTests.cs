@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using BugGame.Collision;
+using BugGame.Common;
 using BugGame.Gameplay;
+using BugGame.Gameplay.Effects;
+using BugGame.GraphicsProcessing;
 using BugGame.LevelProcessing;
 using BugGame.Screens;
 using Xunit;
@@ -306,6 +310,59 @@ namespace BugGame.Tests
             Assert.Contains(level.Events, e => e.Type == "2806");
         }
 
+        [Fact]
+        public void ANewStageSetsTheCameraWhereItsNextUpdateKeepsIt()
+        {
+            StartOnGround();
+            Camera camera = GameFixture.Field<Camera>(screen, "camera");
+
+            // A warp into the middle of 1-1, far from the left edge.
+            level.setStage(new WarpLocation("1-1", new Vector2(60, 10)));
+            Vector2 set = camera.offSet;
+            camera.Update(player);
+
+            // Half the 640-wide view left of the player, one tile further on.
+            Assert.Equal(60 * Tile + Tile - 320, set.X);
+            Assert.InRange(camera.offSet.X, set.X - 1, set.X + 1);
+        }
+
+        [Fact]
+        public void RunningAtFullSpeedFallsTheSameWayLeftAndRight()
+        {
+            StartOnGround();
+            Vector2 right = FallAtFullSpeed(2 * Tile, Keys.Right);
+            Vector2 left = FallAtFullSpeed(27 * Tile, Keys.Left);
+
+            Assert.Equal(new Vector2(Global.accelerationY + 200, Global.maxVelocityY + 100), right);
+            Assert.Equal(right, left);
+        }
+
+        [Fact]
+        public void ParallaxLayersScrollAtTheirOwnSpeedAndSpacing()
+        {
+            Start();
+            BackgroundManager background = GameFixture.Field<BackgroundManager>(screen, "backgroundManager");
+            // A view raised above the stage holds every layer's tiles, so none wraps round.
+            Camera.viewPort = new Rectangle(100, -200, Global.ScreenWidth, Global.ScreenHeight);
+
+            background.Update(fixture.NextFrame(), new Vector2(230, 0));
+
+            List<Sprite> sprites = background.Sprites;
+            for (int a = 4; a < 13; a++)
+            {
+                Assert.Equal(-640 + (a - 4) * 160, sprites[a].Position.X);
+            }
+            // The third layer, sprites 18-23, and the fourth, 24-29.
+            for (int a = 18; a < 24; a++)
+            {
+                Assert.Equal(230 / 3.3f + (a - 18) * 133, sprites[a].Position.X, 2);
+            }
+            for (int a = 24; a < 30; a++)
+            {
+                Assert.Equal(230 / 2.3f + (a - 24) * 107, sprites[a].Position.X, 2);
+            }
+        }
+
         void Start()
         {
             screen = new GameplayScreen();
@@ -339,6 +396,25 @@ namespace BugGame.Tests
                 Step(1, keys);
             }
             Assert.True(condition(), "condition not reached in " + maxFrames + " frames; player at " + player.Position);
+        }
+
+        /// <summary>
+        /// Runs with F from the given X to full speed, then returns the strongest fall
+        /// acceleration and speed limit set over the next four frames; a running player on the
+        /// ground falls every other frame, between landings.
+        /// </summary>
+        Vector2 FallAtFullSpeed(int x, Keys direction)
+        {
+            int sign = direction == Keys.Right ? 1 : -1;
+            player.Position = new Vector2(x, StandingY);
+            StepUntil(() => player.Velocity.X * sign >= Global.maxVelocityXRunning, 120, direction, Keys.F);
+            Vector2 fall = Vector2.Zero;
+            for (int i = 0; i < 4; i++)
+            {
+                Step(1, direction, Keys.F);
+                fall = Vector2.Max(fall, new Vector2(player.Acceleration.Y, player.MaxVelocity.Y));
+            }
+            return fall;
         }
 
         /// <summary>

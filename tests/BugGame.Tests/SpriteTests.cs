@@ -46,6 +46,14 @@ namespace BugGame.Tests
                 animation.Update(128);
                 Assert.Equal(0, animation.CurrentFrameIndex);
 
+                // At half speed a frame lasts twice as long.
+                animation.AnimationMultiplier = 0.5f;
+                animation.Update(128);
+                Assert.Equal(0, animation.CurrentFrameIndex);
+                animation.Update(128);
+                Assert.Equal(1, animation.CurrentFrameIndex);
+                animation.AnimationMultiplier = 1;
+
                 animation.Looped = false;
                 animation.HoldLastFrame = true;
                 // Four steps from the first frame: a wrap would end on the second frame.
