@@ -313,8 +313,8 @@ namespace BugGame.Tests
         [Fact]
         public void ANewStageSetsTheCameraWhereItsNextUpdateKeepsIt()
         {
-            StartOnGround();
-            Camera camera = GameFixture.Field<Camera>(screen, "camera");
+            Start();
+            Camera camera = level.Camera;
 
             // A warp into the middle of 1-1, far from the left edge.
             level.setStage(new WarpLocation("1-1", new Vector2(60, 10)));
