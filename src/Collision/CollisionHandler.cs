@@ -69,22 +69,22 @@ namespace BugGame.Collision
             Player p = a;
             Event bugEvent = b;
 
-            if (bugEvent.Type == "256")
+            if (bugEvent.Type == EVENT_ID.CRYSTAL)
             {
-                Rectangle eventHitBox = p.HitboxWorld();
-                if (eventHitBox.Intersects(bugEvent.HitboxWorld()))
+                Rectangle playerHitBox = p.HitboxWorld();
+                if (playerHitBox.Intersects(bugEvent.HitboxWorld()))
                 {
                     p.AddCrystal(bugEvent);
                     return;
                 }
             }
-            if (bugEvent.StartTile || (bugEvent.Type == "256" && bugEvent.CollisionType == CollisionType.None) || bugEvent.Type == "1286")
+            if (bugEvent.StartTile || (bugEvent.Type == EVENT_ID.CRYSTAL && bugEvent.CollisionType == CollisionType.None) || bugEvent.Type == EVENT_ID.WATER_SPLASH)
             {
                 return;
             }
             // The tunnel switches only once the player's centre is inside the event. The Entity
             // overload below switches on any overlap.
-            if (bugEvent.InsideTunnel > BugGame.Common.Enums.TunnelPosition.None)
+            if (bugEvent.InsideTunnel > Enums.TunnelPosition.None)
             {
                 Rectangle eventBB = bugEvent.HitboxWorld();
                 Rectangle playerBB = p.HitboxWorld();
@@ -92,13 +92,13 @@ namespace BugGame.Collision
                 {
                     // The level's current colour gates each switch, so staying inside the tunnel
                     // over many frames does not toggle it back and forth.
-                    if (p.Level.color == Microsoft.Xna.Framework.Color.White && bugEvent.InsideTunnel == BugGame.Common.Enums.TunnelPosition.Start)
+                    if (p.Level.color == Color.White && bugEvent.InsideTunnel == Enums.TunnelPosition.Start)
                     {
                         p.Level.TurnColor(Color.Black);
                         p.Level.TurnHollowTiles(false);
                         return;
                     }
-                    else if (p.Level.color == Microsoft.Xna.Framework.Color.Black && bugEvent.InsideTunnel > BugGame.Common.Enums.TunnelPosition.Start)
+                    else if (p.Level.color == Color.Black && bugEvent.InsideTunnel > Enums.TunnelPosition.Start)
                     {
                         p.Level.TurnColor(Color.White);
                         p.Level.TurnHollowTiles(true);
@@ -109,8 +109,8 @@ namespace BugGame.Collision
             }
             if (bugEvent.EndTile && bugEvent.WarpLocation != null)
             {
-                Rectangle player = p.HitboxWorld();
-                if (player.Intersects(bugEvent.HitboxWorld()))
+                Rectangle playerBB = p.HitboxWorld();
+                if (playerBB.Intersects(bugEvent.HitboxWorld()))
                 {
                     // Everything else is stopped first so the level-up sound is the one left
                     // playing. It must be loaded by ScreenManager.LoadSounds.
@@ -136,8 +136,6 @@ namespace BugGame.Collision
                 // Resolve the collision along the shallow axis.
                 if (absDepthY < absDepthX)
                 {
-                    float a_previousBottom = a.PreviousBottom;
-                    float b_top = (float)b.HitboxWorld().Top;
                     if (b.CollisionType == CollisionType.Impassable && a.Movable)
                     {
                         a.Position = new Vector2(a.Position.X, a.Position.Y + depth.Y);
@@ -214,22 +212,22 @@ namespace BugGame.Collision
                         bugEvent = (Event)b;
                         p = (Player)a;
                     }
-                    if (bugEvent.StartTile || (bugEvent.Type == "256" && bugEvent.CollisionType == CollisionType.None) || bugEvent.Type == "1286")
+                    if (bugEvent.StartTile || (bugEvent.Type == EVENT_ID.CRYSTAL && bugEvent.CollisionType == CollisionType.None) || bugEvent.Type == EVENT_ID.WATER_SPLASH)
                     {
                         return;
                     }
-                    if (bugEvent.InsideTunnel > BugGame.Common.Enums.TunnelPosition.None)
+                    if (bugEvent.InsideTunnel > Enums.TunnelPosition.None)
                     {
                         Rectangle eventBB = bugEvent.HitboxWorld();
                         if (eventBB.Intersects(p.HitboxWorld()))
                         {
-                            if (p.Level.color == Microsoft.Xna.Framework.Color.White && bugEvent.InsideTunnel == BugGame.Common.Enums.TunnelPosition.Start)
+                            if (p.Level.color == Color.White && bugEvent.InsideTunnel == Enums.TunnelPosition.Start)
                             {
                                 p.Level.TurnColor(Color.Black);
                                 p.Level.TurnHollowTiles(false);
                                 return;
                             }
-                            else if (p.Level.color == Microsoft.Xna.Framework.Color.Black && bugEvent.InsideTunnel > BugGame.Common.Enums.TunnelPosition.Start)
+                            else if (p.Level.color == Color.Black && bugEvent.InsideTunnel > Enums.TunnelPosition.Start)
                             {
                                 p.Level.TurnColor(Color.White);
                                 p.Level.TurnHollowTiles(true);
@@ -240,8 +238,8 @@ namespace BugGame.Collision
                     }
                     if (bugEvent.EndTile && bugEvent.WarpLocation != null)
                     {
-                        Rectangle player = p.HitboxWorld();
-                        if (player.Intersects(bugEvent.HitboxWorld()))
+                        Rectangle playerBB = p.HitboxWorld();
+                        if (playerBB.Intersects(bugEvent.HitboxWorld()))
                         {
                             ScreenManager.audioManager.StopAllSounds();
                             ScreenManager.audioManager.PlaySoundIfNotPlaying("bug_game_levelup2");
@@ -267,8 +265,6 @@ namespace BugGame.Collision
                 // Resolve the collision along the shallow axis.
                 if (absDepthY < absDepthX)
                 {
-                    float a_previousBottom = a.PreviousBottom;
-                    float b_top = (float)b.HitboxWorld().Top;
                     if (b.CollisionType == CollisionType.Impassable && a.Movable)
                     {
                         a.Position = new Vector2(a.Position.X, a.Position.Y + depth.Y);
@@ -374,7 +370,7 @@ namespace BugGame.Collision
             int bottom = (int)Math.Ceiling((float)bounds.Bottom / Global.TileSizeY) + 1;
 
             // The range is the 3×3 block around the tile that holds the hitbox centre.
-            Vector2 currentTile = level.convertPositionToTilePosition(new Vector2(entity.HitboxWorld().Center.X, (float)entity.HitboxWorld().Center.Y));
+            Vector2 currentTile = level.convertPositionToTilePosition(new Vector2(entity.HitboxWorld().Center.X, entity.HitboxWorld().Center.Y));
             left = (int)currentTile.X - 1;
             right = (int)currentTile.X + 1;
             top = (int)currentTile.Y - 1;
@@ -406,7 +402,7 @@ namespace BugGame.Collision
                         if (tileCollision != CollisionType.None)
                         {
                             // Determine collision depth (with direction) and magnitude
-                            Rectangle tileBounds = (tile).HitboxWorld();
+                            Rectangle tileBounds = tile.HitboxWorld();
                             Vector2 depth = RectangleExtensions.GetIntersectionDepth(bounds, tileBounds);
 
                             if (depth != Vector2.Zero)
@@ -417,8 +413,6 @@ namespace BugGame.Collision
                                 // Resolve the collision along the shallow axis.
                                 if (absDepthY < absDepthX || tileCollision == CollisionType.Platform)
                                 {
-                                    float previousBottom = entity.PreviousBottom;
-                                    float tileBounds_top = (float)tileBounds.Top;
                                     if (tileCollision == CollisionType.Impassable && entity.Movable)
                                     {
                                         entity.Position = new Vector2(entity.Position.X, entity.Position.Y + depth.Y);
@@ -436,7 +430,7 @@ namespace BugGame.Collision
                                 handleHitCallbacks(entity, tile, absDepthX, absDepthY);
                             }
                         }
-                        else if ((tile).Type == "92" && entity.Type != "1956" && entity.Type != "2041")
+                        else if (tile.Type == "92" && entity.Type != "1956" && entity.Type != "2041")
                         {
                             if (tile.HitboxWorld().Intersects(entity.HitboxWorld()))
                             {
@@ -541,11 +535,11 @@ namespace BugGame.Collision
                 if (Math.Abs(entity.PreviousBottom - entity.HitboxWorld().Bottom) <= 2)
                 {
                     Entity topLeftTile = level.getTile(leftTile, bottomTile);
-                    Entity rightMostTile = level.getTile(leftTile + 1, bottomTile);
+                    Entity middleTile = level.getTile(leftTile + 1, bottomTile);
                     Entity topRightTile = level.getTile(rightTile, bottomTile);
                     if (topLeftTile != null && topRightTile != null && topLeftTile.CollisionType == CollisionType.Impassable)
                     {
-                        if (rightMostTile == null || rightMostTile.CollisionType == CollisionType.None)
+                        if (middleTile == null || middleTile.CollisionType == CollisionType.None)
                         {
                             if (topRightTile.CollisionType == CollisionType.Impassable)
                             {
@@ -561,7 +555,7 @@ namespace BugGame.Collision
                 }
             }
 
-            Entity firstMovingTile = null;
+            Entity movingTile = null;
 
             for (int x = leftTile; x <= rightTile; ++x)
             {
@@ -574,7 +568,7 @@ namespace BugGame.Collision
                         {
                             // Each match overwrites this, so it ends up as the rightmost tile with
                             // a Path.
-                            firstMovingTile = tile;
+                            movingTile = tile;
                         }
 
                         if (combinedTileBounds == Rectangle.Empty)
@@ -621,9 +615,9 @@ namespace BugGame.Collision
 
                         // A tile with a Path is preferred for the callbacks so the entity is
                         // reported against it.
-                        if (firstMovingTile != null)
+                        if (movingTile != null)
                         {
-                            handleHitCallbacks(entity, firstMovingTile, absDepthX, absDepthY);
+                            handleHitCallbacks(entity, movingTile, absDepthX, absDepthY);
                         }
                         else
                         {

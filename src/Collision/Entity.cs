@@ -246,11 +246,10 @@ namespace BugGame.Collision
             {
                 case HOLLOW_BRICK:
                     this.layer = Global.hollowTileLayer;
-                    Event itsempty;
                     // A hollow brick leaves a blank event at its own position, marked as inside a
                     // tunnel.
-                    itsempty = level.spawnEvent(this.position, BLANK);
-                    itsempty.InsideTunnel = 1;
+                    Event blankEvent = level.spawnEvent(this.position, BLANK);
+                    blankEvent.InsideTunnel = Enums.TunnelPosition.Start;
                     break;
                 default:
                     break;
@@ -553,8 +552,8 @@ namespace BugGame.Collision
             // I don't think I need this anymore, since the entities are already at their rounded positions, but its cheap to get a round() from float to int so I'll keep it
             if (spriteEffects == SpriteEffects.None)
             {
-                int posX = (int)Math.Round((double)Position.X) + (int)hitboxOffset.X;
-                int posY = (int)Math.Round((double)Position.Y) + (int)hitboxOffset.Y;
+                int posX = (int)Math.Round(Position.X) + (int)hitboxOffset.X;
+                int posY = (int)Math.Round(Position.Y) + (int)hitboxOffset.Y;
                 return new Rectangle(posX, posY, hitbox.Width, hitbox.Height);
             }
             // When flipped, the offset is mirrored across the sprite's source width. Example:
@@ -562,7 +561,7 @@ namespace BugGame.Collision
             // position.X + 6.
             if (spriteEffects == SpriteEffects.FlipHorizontally)
             {
-                return new Rectangle((int)position.X + (int)sourceRectangle.Width - (int)hitboxOffset.X - hitbox.Width, (int)position.Y + (int)hitboxOffset.Y, hitbox.Width, hitbox.Height);
+                return new Rectangle((int)position.X + sourceRectangle.Width - (int)hitboxOffset.X - hitbox.Width, (int)position.Y + (int)hitboxOffset.Y, hitbox.Width, hitbox.Height);
             }
             // Any sprite effect other than none or a horizontal flip, such as a vertical flip,
             // throws here.
