@@ -325,11 +325,11 @@ namespace BugGame.Gameplay
                     // Rotated by -PI/2 so the clash effect points upward from the contact.
                     spawnedEvent.rotation = -(float)Math.PI / 2;
                     break;
-                case "1":
+                case BLOCK_QUESTION:
                     // Type and animation change together, so this branch runs only once for this
                     // object.
-                    SwitchAnimation("4");
-                    type = "4";
+                    SwitchAnimation(BLOCK_EMPTY);
+                    type = BLOCK_EMPTY;
                     // The bump motion is built only if no path is already running, so a second hit
                     // during the motion does not stack another path.
                     if (path == null)
@@ -352,7 +352,7 @@ namespace BugGame.Gameplay
 
                         // The released object starts at the same spot, passes through everything,
                         // and rises 64 px along its own path.
-                        Event releasedEvent = Level.spawnEvent(position, "5");
+                        Event releasedEvent = Level.spawnEvent(position, COIN_POPOUT);
                         releasedEvent.CollisionType = CollisionType.Passable;
                         releasedEvent.path = new MovePath(0.15f, false);
                         List<Vector2> releasePoints = new List<Vector2>();
@@ -574,7 +574,7 @@ namespace BugGame.Gameplay
                             spawnBricks(entity.Position);
                             upPlayerPoints(50);
                         }
-                        else if (entity.Type == "4")
+                        else if (entity.Type == BREAKABLE_BRICK_CRYSTAL)
                         {
                             // The block is turned into TURNING_BLOCK and a crystal is spawned one
                             // tile above it. These four lines repeat for each block type and
@@ -586,28 +586,28 @@ namespace BugGame.Gameplay
                             entity.CurrentAnimation.Looped = false;
                             Entity.SetToBounce(entity);
                         }
-                        else if (entity.Type == "6")
+                        else if (entity.Type == BREAKABLE_BRICK_BEETLE_HELMET)
                         {
                             changeEntityAndSpawn(entity, TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - Global.TileSizeY), BEETLE_HELMET);
                             entity.CurrentAnimation.HoldLastFrame = true;
                             entity.CurrentAnimation.Looped = false;
                             Entity.SetToBounce(entity);
                         }
-                        else if (entity.Type == "7")
+                        else if (entity.Type == BREAKABLE_BRICK_GRASSHOPPER_HELMET)
                         {
                             changeEntityAndSpawn(entity, TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - Global.TileSizeY), GRASSHOPPER_HELMET);
                             entity.CurrentAnimation.HoldLastFrame = true;
                             entity.CurrentAnimation.Looped = false;
                             Entity.SetToBounce(entity);
                         }
-                        else if (entity.Type == "8")
+                        else if (entity.Type == BREAKABLE_BRICK_BUTTERFLY_HELMET)
                         {
                             changeEntityAndSpawn(entity, TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - Global.TileSizeY), BUTTERFLY_HELMET);
                             entity.CurrentAnimation.HoldLastFrame = true;
                             entity.CurrentAnimation.Looped = false;
                             Entity.SetToBounce(entity);
                         }
-                        else if (entity.Type == "5")
+                        else if (entity.Type == BREAKABLE_BRICK_MULTICRYSTAL)
                         {
                             changeEntityAndSpawn(entity, TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - Global.TileSizeY), CRYSTAL);
                             entity.CurrentAnimation.HoldLastFrame = true;
@@ -640,8 +640,7 @@ namespace BugGame.Gameplay
                             CollisionType = CollisionType.Passable;
                             BugGame.ScreenManagerGroup.ScreenManager.audioManager.PlaySoundIfNotPlaying("wallbump_shortened", 1f, 0f, 0f);
                         }
-                        else if (tempEvent.type == LADYBUG ||
-                            ((Event)entity).type == LADYBUG_RAMP_SPLAT)
+                        else if (tempEvent.type == LADYBUG || tempEvent.type == LADYBUG_RAMP_SPLAT)
                         {
                             upPlayerPoints(100);
 
@@ -852,35 +851,35 @@ namespace BugGame.Gameplay
                             spawnBricks(entity.Position);
                             upPlayerPoints(50);
                         }
-                        else if (entity.Type == "4")
+                        else if (entity.Type == BREAKABLE_BRICK_CRYSTAL)
                         {
                             changeEntityAndSpawn(entity, TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - Global.TileSizeY), CRYSTAL);
                             entity.CurrentAnimation.HoldLastFrame = true;
                             entity.CurrentAnimation.Looped = false;
                             Entity.SetToBounce(entity);
                         }
-                        else if (entity.Type == "6")
+                        else if (entity.Type == BREAKABLE_BRICK_BEETLE_HELMET)
                         {
                             changeEntityAndSpawn(entity, TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - Global.TileSizeY), BEETLE_HELMET);
                             entity.CurrentAnimation.HoldLastFrame = true;
                             entity.CurrentAnimation.Looped = false;
                             Entity.SetToBounce(entity);
                         }
-                        else if (entity.Type == "7")
+                        else if (entity.Type == BREAKABLE_BRICK_GRASSHOPPER_HELMET)
                         {
                             changeEntityAndSpawn(entity, TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - Global.TileSizeY), GRASSHOPPER_HELMET);
                             entity.CurrentAnimation.HoldLastFrame = true;
                             entity.CurrentAnimation.Looped = false;
                             Entity.SetToBounce(entity);
                         }
-                        else if (entity.Type == "8")
+                        else if (entity.Type == BREAKABLE_BRICK_BUTTERFLY_HELMET)
                         {
                             changeEntityAndSpawn(entity, TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - Global.TileSizeY), BUTTERFLY_HELMET);
                             entity.CurrentAnimation.HoldLastFrame = true;
                             entity.CurrentAnimation.Looped = false;
                             Entity.SetToBounce(entity);
                         }
-                        else if (entity.Type == "5")
+                        else if (entity.Type == BREAKABLE_BRICK_MULTICRYSTAL)
                         {
                             changeEntityAndSpawn(entity, TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - Global.TileSizeY), CRYSTAL);
                             entity.CurrentAnimation.HoldLastFrame = true;
@@ -981,35 +980,35 @@ namespace BugGame.Gameplay
                     upPlayerPoints(50);
                 }
             }
-            else if (entity.Type == "4")
+            else if (entity.Type == BREAKABLE_BRICK_CRYSTAL)
             {
                 changeEntityAndSpawn(entity, TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - Global.TileSizeY), CRYSTAL);
                 entity.CurrentAnimation.HoldLastFrame = true;
                 entity.CurrentAnimation.Looped = false;
                 Entity.SetToBounce(entity);
             }
-            else if (entity.Type == "6")
+            else if (entity.Type == BREAKABLE_BRICK_BEETLE_HELMET)
             {
                 changeEntityAndSpawn(entity, TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - Global.TileSizeY), BEETLE_HELMET);
                 entity.CurrentAnimation.HoldLastFrame = true;
                 entity.CurrentAnimation.Looped = false;
                 Entity.SetToBounce(entity);
             }
-            else if (entity.Type == "7")
+            else if (entity.Type == BREAKABLE_BRICK_GRASSHOPPER_HELMET)
             {
                 changeEntityAndSpawn(entity, TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - Global.TileSizeY), GRASSHOPPER_HELMET);
                 entity.CurrentAnimation.HoldLastFrame = true;
                 entity.CurrentAnimation.Looped = false;
                 Entity.SetToBounce(entity);
             }
-            else if (entity.Type == "8")
+            else if (entity.Type == BREAKABLE_BRICK_BUTTERFLY_HELMET)
             {
                 changeEntityAndSpawn(entity, TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - Global.TileSizeY), BUTTERFLY_HELMET);
                 entity.CurrentAnimation.HoldLastFrame = true;
                 entity.CurrentAnimation.Looped = false;
                 Entity.SetToBounce(entity);
             }
-            else if (entity.Type == "5")
+            else if (entity.Type == BREAKABLE_BRICK_MULTICRYSTAL)
             {
                 changeEntityAndSpawn(entity, TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - Global.TileSizeY), CRYSTAL);
                 entity.CurrentAnimation.HoldLastFrame = true;
@@ -1131,13 +1130,13 @@ namespace BugGame.Gameplay
             homePosition = position;
             baseAnimation = type; 
 
-            TimerCustom tempTimer;
+            TimerCustom waitTimer;
             // The timer exists because both constructors add it. TryGetValue is only used to get a
             // reference to it.
-            Timers.TryGetValue(WAIT_TIMER_NAME, out tempTimer);
+            Timers.TryGetValue(WAIT_TIMER_NAME, out waitTimer);
             // Reset to 500 ms on every activation so a previous waiter's 100 ms does not carry
             // over to another Type.
-            tempTimer.MaxMilliseconds = 500;
+            waitTimer.MaxMilliseconds = 500;
 
             switch (type)
             {
@@ -1179,7 +1178,7 @@ namespace BugGame.Gameplay
                 //event attached to the ladybug waiter so the ladybug doesn't always move
                 case LADYBUG_WAITER:
                     // A shorter pause between hops than the 500 ms default.
-                    tempTimer.MaxMilliseconds = 100;
+                    waitTimer.MaxMilliseconds = 100;
                     // Stays idle until Update sees the player pass it.
                     active = false;
                     acceleration.Y = 0;
@@ -1197,9 +1196,9 @@ namespace BugGame.Gameplay
                     // Looks at the tile to the right. If it is solid the sprite is drawn upright,
                     // otherwise it is turned by PI. Update clears the rotation when the waiter
                     // wakes.
-                    Vector2 tilePosition2 = level.convertPositionToTilePosition(this.position);
-                    Entity tempEntity2 = level.getTile((int)tilePosition2.X + 1, (int)tilePosition2.Y);
-                    if (tempEntity2 != null && tempEntity2.CollisionType == CollisionType.Impassable)
+                    Vector2 tilePosition = level.convertPositionToTilePosition(this.position);
+                    Entity tileToTheRight = level.getTile((int)tilePosition.X + 1, (int)tilePosition.Y);
+                    if (tileToTheRight != null && tileToTheRight.CollisionType == CollisionType.Impassable)
                     {
                         spriteEffects = SpriteEffects.None;
                     }
@@ -1213,7 +1212,7 @@ namespace BugGame.Gameplay
                     CollisionType = CollisionType.Passable;
                     // Only this Type gives insideTunnel a non-zero value here. Other classes read
                     // it through InsideTunnel.
-                    insideTunnel = 2;
+                    insideTunnel = Enums.TunnelPosition.End;
                     break;
 
                 //world items that don't need updating
@@ -1430,7 +1429,7 @@ namespace BugGame.Gameplay
             startTile = false;
             endTile = false;
             wontDropInPits = false;
-            insideTunnel = 0;
+            insideTunnel = Enums.TunnelPosition.None;
             // An empty string means no base animation has been assigned yet.
             baseAnimation = "";
             homePosition = Vector2.Zero;
@@ -1631,11 +1630,9 @@ namespace BugGame.Gameplay
                     break;
 
                 case ROLY_POLY_ROLLED_UP:
-                    string tempStringCIRCLE_TIMER = CIRCLE_TIMER;
-                    TimeSpan tempTimeSpanCIRCLE_TIMER = gameTime.ElapsedGameTime;
                     // Uses the Milliseconds component of the elapsed TimeSpan, which is 0 to 999.
                     // It matches the total only for frames shorter than one second.
-                    updateTimer(tempStringCIRCLE_TIMER, tempTimeSpanCIRCLE_TIMER.Milliseconds);
+                    updateTimer(CIRCLE_TIMER, gameTime.ElapsedGameTime.Milliseconds);
 
                     if (isTimerDone(CIRCLE_TIMER))
                     {
@@ -1873,16 +1870,12 @@ namespace BugGame.Gameplay
                                 // pause.
                                 if (Math.Abs(velocity.X) < 1)
                                 {
-                                    string tempString = WAIT_TIMER_NAME;
-                                    TimeSpan tempTimeSpan = gameTime.ElapsedGameTime;
-                                    updateTimer(tempString, tempTimeSpan.Milliseconds);
+                                    updateTimer(WAIT_TIMER_NAME, gameTime.ElapsedGameTime.Milliseconds);
                                 }
 
                                 if (isTimerDone(WAIT_TIMER_NAME))
                                 {
-                                    string tempString2 = MOVE_TIMER_NAME;
-                                    TimeSpan tempTimeSpan2 = gameTime.ElapsedGameTime;
-                                    updateTimer(tempString2, tempTimeSpan2.Milliseconds);
+                                    updateTimer(MOVE_TIMER_NAME, gameTime.ElapsedGameTime.Milliseconds);
 
                                     // After the wait it walks for the 2000 ms move timer, then
                                     // both timers reset and the pause starts again.
