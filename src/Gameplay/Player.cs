@@ -582,7 +582,7 @@ namespace BugGame.Gameplay
                 }
             }
             // Make player bounce off turning blocks (until they turn to bricks)
-            else if (entity.Type == "4" || entity.Type == OBJECT_ID.INVISIBLE_BLOCK)
+            else if (entity.Type == BREAKABLE_BRICK_CRYSTAL || entity.Type == OBJECT_ID.INVISIBLE_BLOCK)
             {
                 // Play sounds and make the item pop into existence via the turned block
                 BugGame.ScreenManagerGroup.ScreenManager.audioManager.PlaySoundIfNotPlaying("wallbump_shortened", 1);
@@ -592,7 +592,7 @@ namespace BugGame.Gameplay
                 entity.CurrentAnimation.Looped = false;
                 BugGame.Collision.Entity.SetToBounce(entity);
             }
-            else if (entity.Type == "6")
+            else if (entity.Type == BREAKABLE_BRICK_BEETLE_HELMET)
             {
                 BugGame.ScreenManagerGroup.ScreenManager.audioManager.PlaySoundIfNotPlaying("wallbump_shortened", 1);
                 changeEntityAndSpawn(entity, OBJECT_ID.TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - BugGame.Common.Global.TileSizeY),
@@ -601,7 +601,7 @@ namespace BugGame.Gameplay
                 entity.CurrentAnimation.Looped = false;
                 BugGame.Collision.Entity.SetToBounce(entity);
             }
-            else if (entity.Type == "7")
+            else if (entity.Type == BREAKABLE_BRICK_GRASSHOPPER_HELMET)
             {
                 BugGame.ScreenManagerGroup.ScreenManager.audioManager.PlaySoundIfNotPlaying("wallbump_shortened", 1);
                 changeEntityAndSpawn(entity, OBJECT_ID.TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - BugGame.Common.Global.TileSizeY),
@@ -610,7 +610,7 @@ namespace BugGame.Gameplay
                 entity.CurrentAnimation.Looped = false;
                 BugGame.Collision.Entity.SetToBounce(entity);
             }
-            else if (entity.Type == "8")
+            else if (entity.Type == BREAKABLE_BRICK_BUTTERFLY_HELMET)
             {
                 BugGame.ScreenManagerGroup.ScreenManager.audioManager.PlaySoundIfNotPlaying("wallbump_shortened", 1);
                 changeEntityAndSpawn(entity, OBJECT_ID.TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - BugGame.Common.Global.TileSizeY),
@@ -619,7 +619,7 @@ namespace BugGame.Gameplay
                 entity.CurrentAnimation.Looped = false;
                 BugGame.Collision.Entity.SetToBounce(entity);
             }
-            else if (entity.Type == "5")
+            else if (entity.Type == BREAKABLE_BRICK_MULTICRYSTAL)
             {
                 BugGame.ScreenManagerGroup.ScreenManager.audioManager.PlaySoundIfNotPlaying("wallbump_shortened", 1);
                 changeEntityAndSpawn(entity, OBJECT_ID.TURNING_BLOCK, new Vector2(entity.Position.X, entity.Position.Y - BugGame.Common.Global.TileSizeY),
@@ -918,7 +918,7 @@ namespace BugGame.Gameplay
         /// </summary>
         public void SwitchTypeNoAnimation(String typeOfPlayer)
         {
-            String origin = type;
+            String previousType = type;
             type = typeOfPlayer;
             switch (type) 
             {
@@ -931,7 +931,7 @@ namespace BugGame.Gameplay
                     health = 1;
                     break;
             }
-            switch (origin) 
+            switch (previousType) 
             {
                 case BUTTERFLY:
                     Level.spawnEvent(position, EVENT_ID.BUTTERFLY_HELMET_LOST);
@@ -953,7 +953,7 @@ namespace BugGame.Gameplay
         /// </summary>
         public void SwitchType(String typeOfPlayer)
         {
-            String origin = type;
+            String previousType = type;
             if (type != typeOfPlayer)
             {
                 Visible = false;
@@ -975,7 +975,7 @@ namespace BugGame.Gameplay
                         hitboxOffset = new Vector2(2, 3 + 24);
                         // The 27-pixel rise applies only when coming from normal. Helmet forms
                         // share the same offset, so switching between them moves nothing.
-                        if (origin == NORMAL)
+                        if (previousType == NORMAL)
                             position = new Vector2(position.X, position.Y - 27);
                         health = 2;
                         break;
@@ -983,7 +983,7 @@ namespace BugGame.Gameplay
                         ScreenManagerGroup.ScreenManager.audioManager.PlaySoundIfNotPlaying("powerup");
                         hitbox = new Rectangle(0, 0, 18, 20);
                         hitboxOffset = new Vector2(2, 3 + 24);
-						if (origin == NORMAL)
+						if (previousType == NORMAL)
 							position = new Vector2(position.X, position.Y - 27);
                         health = 2;
                         break;
@@ -991,7 +991,7 @@ namespace BugGame.Gameplay
                         ScreenManagerGroup.ScreenManager.audioManager.PlaySoundIfNotPlaying("powerup");
                         hitbox = new Rectangle(0, 0, 18, 20); //plus wings 
                         hitboxOffset = new Vector2(2, 3 + 24);
-                        if (origin == NORMAL)
+                        if (previousType == NORMAL)
                             position = new Vector2(position.X, position.Y - 27);
                         health = 2;
                         break;
@@ -1324,8 +1324,8 @@ namespace BugGame.Gameplay
                     if (isTimerDone(WHITE_GRASSHOPPER_NAME))
                     {
                         resetTimer(WHITE_GRASSHOPPER_NAME);
-                        Event whiteShop = Level.spawnEvent(new Vector2(HitboxWorld().X, HitboxWorld().Y - 4), GRASSHOPPER_WHITE, this.SpriteEffectsRef);
-                        whiteShop.Facing = this.facing;
+                        Event whiteGrasshopper = Level.spawnEvent(new Vector2(HitboxWorld().X, HitboxWorld().Y - 4), GRASSHOPPER_WHITE, this.SpriteEffectsRef);
+                        whiteGrasshopper.Facing = this.facing;
                     }
                 }
             }           

@@ -256,14 +256,14 @@ namespace BugGame.Physics
             }
             else if (Drag != 0)
             {
-                float something = Drag * elapsedTimeInSeconds;
-                if ((Velocity - something) > 0)
+                float dragStep = Drag * elapsedTimeInSeconds;
+                if ((Velocity - dragStep) > 0)
                 {
-                    Velocity = Velocity - something;
+                    Velocity = Velocity - dragStep;
                 }
-                else if ((Velocity + something) < 0)
+                else if ((Velocity + dragStep) < 0)
                 {
-                    Velocity = Velocity + something;
+                    Velocity = Velocity + dragStep;
                 }
                 else
                 {
