@@ -14,7 +14,7 @@ namespace BugGame.Common {
         /// <summary>
         /// The reset viewport spans five screens in each direction, centred on the current view.
         /// </summary>
-        private const int RESET_SCREENS_HORZ_HEIGHT = 5;
+        private const int RESET_SCREENS_HORZ_WIDTH = 5;
         private const int RESET_SCREENS_VERT_HEIGHT = 5;
 
         private Vector2 minimums;
@@ -114,7 +114,7 @@ namespace BugGame.Common {
             // Starts two screens up and left of the view, so the five-screen rectangle stays
             // centred on it.
             resetViewPort = new Rectangle(Math.Abs((int)offSet.X) - Global.ScreenWidth * 2, Math.Abs((int)offSet.Y) - Global.ScreenHeight * 2,
-                Global.ScreenWidth * RESET_SCREENS_HORZ_HEIGHT, Global.ScreenHeight * RESET_SCREENS_VERT_HEIGHT);
+                Global.ScreenWidth * RESET_SCREENS_HORZ_WIDTH, Global.ScreenHeight * RESET_SCREENS_VERT_HEIGHT);
         }
 
         public void Reset() {
@@ -140,7 +140,7 @@ namespace BugGame.Common {
             exactOffSet = offSet;
             viewPort = new Rectangle((int)Math.Abs(offSet.X), (int)Math.Abs(offSet.Y), Global.ScreenWidth, Global.ScreenHeight);
             resetViewPort = new Rectangle((int)Math.Abs(offSet.X) - Global.ScreenWidth * 2, Math.Abs((int)offSet.Y) - Global.ScreenHeight * 2,
-              Global.ScreenWidth * RESET_SCREENS_HORZ_HEIGHT, Global.ScreenHeight * RESET_SCREENS_VERT_HEIGHT);
+              Global.ScreenWidth * RESET_SCREENS_HORZ_WIDTH, Global.ScreenHeight * RESET_SCREENS_VERT_HEIGHT);
         }
     }
 }

@@ -13,10 +13,10 @@ namespace BugGame.GraphicsProcessing {
     public class BackgroundManager {
         private List<Sprite> sprites;
         private int screenWidth;
-        private Microsoft.Xna.Framework.Rectangle viewPort;
+        private Rectangle viewPort;
         private Sprite backSprite;
 
-        public BackgroundManager(Microsoft.Xna.Framework.Graphics.Texture2D texture, string foreground1, string background1, string background2, string background3, string background4, string subBackground1, string subBackground2) {
+        public BackgroundManager(Texture2D texture, string foreground1, string background1, string background2, string background3, string background4, string subBackground1, string subBackground2) {
             // Width of the view in world units, e.g. a 1280 screen at camera scale 2 gives 640.
             screenWidth = (int)(Global.ScreenWidth /Global.CameraScale.X);
             sprites = new List<Sprite>();
@@ -145,7 +145,7 @@ namespace BugGame.GraphicsProcessing {
             // Repeats the last sprite over a 4000-wide destination at its own height and layer
             // depth so that strip covers wide views.
             backSprite = sprites[sprites.Count - 1];
-            spriteBatch.Draw(backSprite.Texture, new Rectangle((int)backSprite.Position.X, (int)backSprite.Position.Y, 4000, (int)backSprite.SourceRectangle.Height),
+            spriteBatch.Draw(backSprite.Texture, new Rectangle((int)backSprite.Position.X, (int)backSprite.Position.Y, 4000, backSprite.SourceRectangle.Height),
                 backSprite.SourceRectangle, backSprite.Color, 0f, Vector2.Zero, SpriteEffects.None,  backSprite.Layer);
         }
 

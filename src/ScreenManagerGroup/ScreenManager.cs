@@ -30,8 +30,8 @@ namespace BugGame.ScreenManagerGroup
         Texture2D spriteSheet;
 
         /// <summary>
-        /// Static and filled by LoadLevels. Keys are file names without their last extension, and a
-        /// duplicate key makes Add throw.
+        /// Static and filled by LoadLevels. Keys are file names without their last extension; a map
+        /// loaded again under the same key replaces the earlier one.
         /// </summary>
         public static Dictionary<string, XDocument> mapDictionary = new Dictionary<string, XDocument>();
 

@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Input;
 using BugGame.ScreenManagerGroup;
 using BugGame.GraphicsProcessing;
 using BugGame.Common;
+using BugGame.Gameplay;
 
 namespace BugGame.Screens
 {
@@ -46,8 +47,6 @@ namespace BugGame.Screens
         {
             if (content == null)
                 content = new ContentManager(ScreenManager.Game.Services, "Content");
-            if (content == null)
-                content = new ContentManager(ScreenManager.Game.Services, "Content");
             gameFont = ScreenManager.Font;
             tilesheet = ScreenManager.SpriteSheet;
             sasha = new AnimatedSprite(new Vector2(308, 300), Color.White, tilesheet, 0, Vector2.Zero, Vector2.One, SpriteEffects.None, .0001f,
@@ -61,11 +60,11 @@ namespace BugGame.Screens
             zapperLight = new AnimatedSprite(Vector2.Zero, Color.White, tilesheet, 0, Vector2.Zero, Vector2.One, SpriteEffects.None, .1f,
                     Animation.getAnimation("ZapperLight"));
             battery1 = new AnimatedSprite(new Vector2(308, 300), Color.White, tilesheet, 0, new Vector2(12, 12), Vector2.One, SpriteEffects.None, 1f,
-                Animation.getAnimation(2381.ToString()));
+                Animation.getAnimation(EVENT_ID.BATTERY));
             battery2 = new AnimatedSprite(new Vector2(308, 300), Color.White, tilesheet, 0, new Vector2(12, 12), Vector2.One, SpriteEffects.None, 1f,
-                Animation.getAnimation(2381.ToString()));
+                Animation.getAnimation(EVENT_ID.BATTERY));
             battery3 = new AnimatedSprite(new Vector2(308, 300), Color.White, tilesheet, 0, new Vector2(12, 12), Vector2.One, SpriteEffects.None, 1f,
-                Animation.getAnimation(2381.ToString()));
+                Animation.getAnimation(EVENT_ID.BATTERY));
 
             zapper.Color = Color.Black;
             zapperLight.Color = Color.Black;
@@ -140,7 +139,7 @@ namespace BugGame.Screens
             {
                 for(int i = 0; i < bugCount; i++)
                 {
-                    bugs[i].SwitchAnimation(429.ToString());
+                    bugs[i].SwitchAnimation("429");
                 }
             }
             if(wholeCutsceneTimer.CurrentMilliseconds > lightFlickerTimer)
@@ -172,11 +171,11 @@ namespace BugGame.Screens
                     int toZap = random.Next(0, bugCount);
                     if(toZap % 2 == 0)
                     {
-                        bugs[toZap].SwitchAnimation(429.ToString());
+                        bugs[toZap].SwitchAnimation("429");
                     }
                     else
                     {
-                        bugs[toZap].SwitchAnimation(430.ToString());
+                        bugs[toZap].SwitchAnimation("430");
                     }
                 }
                 for(int i = 0; i < bugCount; i++)

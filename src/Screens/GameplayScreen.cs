@@ -39,8 +39,8 @@ namespace BugGame.Screens
 
         Vector2 dialogueBoxPosition;
         Vector2 dialogueOffset;
-        Vector2 timeTexboxPosition;
-        Vector2 timeTexboxOffset;
+        Vector2 timeTextboxPosition;
+        Vector2 timeTextboxOffset;
         float pauseAlpha;
         Rectangle textboxRectangle;
         Rectangle timeTextboxRectangle;
@@ -76,8 +76,8 @@ namespace BugGame.Screens
             dialogueOffset = new Vector2(9, 9);
             // Placed at 80% of the visible width and height, which is the screen size divided by
             // the camera scale.
-            timeTexboxPosition = new Vector2((Global.ScreenWidth/camera.Scale.X) * .8f, (Global.ScreenHeight / camera.Scale.Y) * .8f);
-            timeTexboxOffset = new Vector2(3, 10);
+            timeTextboxPosition = new Vector2((Global.ScreenWidth/camera.Scale.X) * .8f, (Global.ScreenHeight / camera.Scale.Y) * .8f);
+            timeTextboxOffset = new Vector2(3, 10);
         }
 
         /// <summary>
@@ -172,10 +172,10 @@ namespace BugGame.Screens
             //while we're active/uncovered we'll update everything
             if (IsActive)
             {
-                int curMilliseconds = level.RemainingTimeAsInt;
+                int remainingSeconds = level.RemainingTimeAsInt;
                 // RemainingTime holds whole seconds as text. TryParse writes 0 when parsing fails,
                 // so an empty string also gives 0.
-                Int32.TryParse(level.RemainingTime, out curMilliseconds);
+                Int32.TryParse(level.RemainingTime, out remainingSeconds);
                 //if we're out of lives game over
                 if (player.Lives < 0)
                 {
@@ -309,7 +309,7 @@ namespace BugGame.Screens
                             }
                             // The transition opens only after the 3 s end timer has finished and
                             // the heart has shrunk.
-                            if (endOfStageTimer.Done && curMilliseconds >= 0)
+                            if (endOfStageTimer.Done && remainingSeconds >= 0)
                             {
                                 endOfStageTimer.Reset();
                                 heart.Scale = new Vector2(100, 100);
@@ -341,10 +341,10 @@ namespace BugGame.Screens
                     backgroundManager.Update(gameTime, camera.offSet);
                 }
                 level.Player.Visible = true;
-                Int32.TryParse(level.RemainingTime, out curMilliseconds);
+                Int32.TryParse(level.RemainingTime, out remainingSeconds);
                 // Time running out kills the player. An empty RemainingTime also parses to 0, so
                 // it is excluded.
-                if (level.RemainingTime != "" && curMilliseconds == 0)
+                if (level.RemainingTime != "" && remainingSeconds == 0)
                 {
                     // Below zero, so the death branch runs on the next frame.
                     player.Health = -2;
