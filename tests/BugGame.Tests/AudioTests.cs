@@ -14,8 +14,8 @@ using Xunit;
 namespace BugGame.Tests
 {
     /// <summary>
-    /// Issue "Sound: AudioManager", through the game code that plays and stops sounds. The sounds
-    /// are silent WAVs played through OpenAL's null output.
+    /// AudioManager, through the game code that plays and stops sounds. The sounds are silent WAVs
+    /// played through OpenAL's null output.
     /// </summary>
     [Collection("Game")]
     public class AudioTests

@@ -10,7 +10,7 @@ using Xunit;
 namespace BugGame.Tests
 {
     /// <summary>
-    /// Issue "Screen framework and menus": the menus driven through HandleInput and the screen
+    /// The screen framework and menus: the menus driven through HandleInput and the screen
     /// manager's frames.
     /// </summary>
     [Collection("Game")]

@@ -11,7 +11,7 @@ using Xunit;
 namespace BugGame.Tests
 {
     /// <summary>
-    /// Issue "Sprites, timers, paths, pools and shared types".
+    /// Sprites, timers, paths, pools and shared types.
     /// </summary>
     [Collection("Game")]
     public class SpriteTests
